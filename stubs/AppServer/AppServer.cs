@@ -103,7 +103,7 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Log("Generic", pDataIN);
+            Log("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
@@ -127,13 +127,13 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Log("GenerarRMT", pDataIN);
+            Log("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Log("AsignaEmpresa", pDataIN);
+            Log("AsignaEmpresa", (object)pDataIN);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
@@ -153,7 +153,7 @@ namespace AppServer
 
         private int Echo(string operation, object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            Log(operation, pDataIn);
+            Log(operation, (object)pDataIn);
             pDataOut = pDataIn;
             pStError = "";
             return pDataIn.Length;
