@@ -33,9 +33,10 @@ namespace KNmEcPReBD
             // run before any retry path can rebuild the channel.
             Set_Appserver(g_valueA, g_valueB);
             // Replays the input of the last ProgramLogin call. g_data_in is only set there, so if
-            // login never ran, the replay passes null and fails inside ProgramLogin. A return of 1
-            // is treated as a failed re-login, and the service error text is raised to COM.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // login never ran, the replay passes null and fails inside ProgramLogin. A return of 1,
+            // or the 0 in the output data that ProgramLogin gives when the connection fails or
+            // times out, is a failed re-login, and the error text is raised to COM.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -44,8 +45,10 @@ namespace KNmEcPReBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel outright. The previous channel is neither closed nor aborted
-            // here, so only Dispose ever closes the current one.
+            // The previous channel, which may be faulted or its connection lost, is aborted before
+            // it is replaced, so that its connection is released.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             ServiceWrapper<ServiceReference.IKNmEcPReWCF> smc = new ServiceWrapper<ServiceReference.IKNmEcPReWCF>(valueA, valueB);
             com = smc.Channel;
         }
@@ -120,9 +123,8 @@ namespace KNmEcPReBD
             try
             {
                 object columns = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref TesvarOb, ref OwnerData);
-                // Params is reset to an empty string after the call, so values returned by the
-                // service in TesvarOb never reach the caller.
-                Params = "";
+                // The parameter array, with any values returned by the service, goes back to the caller.
+                Params = TesvarOb;
                 return columns;
             }
             catch (FaultException FaultExcep)
@@ -133,14 +135,14 @@ namespace KNmEcPReBD
             {
                 InicializaServer();
                 object columns = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref TesvarOb, ref OwnerData);
-                Params = "";
+                Params = TesvarOb;
                 return columns;
             }
             catch (TimeoutException TimeoutExcep)
             {
                 InicializaServer();
                 object columns = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref TesvarOb, ref OwnerData);
-                Params = "";
+                Params = TesvarOb;
                 return columns;
             }
             catch (Exception exception)
@@ -324,9 +326,7 @@ namespace KNmEcPReBD
             catch (CommunicationException CommExcep)
             {
                 // Connection problems and timeouts do not throw. They return 0 with the message in
-                // p_txtError and 0 in p_data_out. InicializaServer only treats 1 as failure, so a
-                // re-login that fails this way goes unnoticed and the retried call runs on the new
-                // channel anyway.
+                // p_txtError and 0 in p_data_out, which InicializaServer takes as a failed re-login.
                 p_data_out = 0;
                 p_txtError = CommExcep.Message;
                 return 0;
