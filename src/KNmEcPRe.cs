@@ -22,8 +22,8 @@ namespace KNmEcPReBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmEcPRe() { }
@@ -31,7 +31,7 @@ namespace KNmEcPReBD
         {
             // Reuses the address values from the last Set_Appserver call, so that call must have
             // run before any retry path can rebuild the channel.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             // Replays the input of the last ProgramLogin call. g_data_in is only set there, so if
             // login never ran, the replay passes null and fails inside ProgramLogin. A return of 1,
             // or the 0 in the output data that ProgramLogin gives when the connection fails or
@@ -43,8 +43,8 @@ namespace KNmEcPReBD
         }
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = valueA;
+            g_port = valueB;
             // The previous channel, which may be faulted or its connection lost, is aborted before
             // it is replaced, so that its connection is released.
             if (com != null)
@@ -106,26 +106,26 @@ namespace KNmEcPReBD
             // one-element array holding "".
             if (Params == DBNull.Value)
                 Params = "";
-            object[] TesvarOb;
+            object[] paramsArray;
 
             // The DBNull test here is always true once the line above has run; only the array
             // check decides. Any non-array value, including a string, is sent as a single-element
             // array.
             if (Params is object[] && Params != DBNull.Value)
             {
-                TesvarOb = (object[])Params;
+                paramsArray = (object[])Params;
             }
             else
             {
-                TesvarOb = new object[1] { Params };
+                paramsArray = new object[1] { Params };
             }
 
             try
             {
-                object columns = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref TesvarOb, ref OwnerData);
+                object records = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
                 // The parameter array, with any values returned by the service, goes back to the caller.
-                Params = TesvarOb;
-                return columns;
+                Params = paramsArray;
+                return records;
             }
             catch (FaultException FaultExcep)
             {
@@ -134,16 +134,16 @@ namespace KNmEcPReBD
             catch (CommunicationException CommunicationExcep)
             {
                 InicializaServer();
-                object columns = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref TesvarOb, ref OwnerData);
-                Params = TesvarOb;
-                return columns;
+                object records = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
+                Params = paramsArray;
+                return records;
             }
             catch (TimeoutException TimeoutExcep)
             {
                 InicializaServer();
-                object columns = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref TesvarOb, ref OwnerData);
-                Params = TesvarOb;
-                return columns;
+                object records = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsArray, ref OwnerData);
+                Params = paramsArray;
+                return records;
             }
             catch (Exception exception)
             {
@@ -154,23 +154,23 @@ namespace KNmEcPReBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] TesvarOb;
+            object[] dataArray;
             if (Data != DBNull.Value)
             {
                 // Any value other than DBNull must already be an object array. A single value or a
                 // null throws InvalidCastException before the try block, so it is not wrapped as a
                 // COMException.
-                TesvarOb = (object[])Data;
+                dataArray = (object[])Data;
             }
             else
             {
-                TesvarOb = new object[1];
-                TesvarOb[0] = "";
+                dataArray = new object[1];
+                dataArray[0] = "";
             }
 
             try
             {
-                return com.AS_DataRequest(ProviderName, (object[])TesvarOb);
+                return com.AS_DataRequest(ProviderName, dataArray);
             }
             catch (FaultException FaultExcep)
             {
@@ -179,7 +179,7 @@ namespace KNmEcPReBD
             catch (CommunicationException CommunicationExcep)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, (object[])TesvarOb);
+                return com.AS_DataRequest(ProviderName, dataArray);
             }
             catch (TimeoutException TimeoutExcep)
             {
@@ -609,7 +609,7 @@ namespace KNmEcPReBD
                 pDataOut = pDataOut2;
                 return valor;
             }
-            catch (TimeoutException TimeoutExcepe)
+            catch (TimeoutException TimeoutExcep)
             {
                 InicializaServer();
                 object[] VARpDataIn = (object[])pDataIn;
