@@ -49,8 +49,7 @@ namespace KNmEcPReBD
             // it is replaced, so that its connection is released.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            ServiceWrapper<ServiceReference.IKNmEcPReWCF> smc = new ServiceWrapper<ServiceReference.IKNmEcPReWCF>(valueA, valueB);
-            com = smc.Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmEcPReWCF>(valueA, valueB).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {
@@ -61,10 +60,9 @@ namespace KNmEcPReBD
             // Valores definidos en Interface
             try
             {
-                object columns = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result becomes DBNull.Value, so the COM caller sees a database null
                 // instead of a null reference.
-                return columns ?? DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
 
             }
             catch (FaultException FaultExcep)
@@ -77,14 +75,12 @@ namespace KNmEcPReBD
                 // login failure from InicializaServer, escapes as that exception and does not
                 // reach the catch-all below.
                 InicializaServer();
-                object columns = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return columns ?? DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (TimeoutException TimeoutExcep)
             {
                 InicializaServer();
-                object columns = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return columns ?? DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
 
             catch (Exception exception)
@@ -468,8 +464,7 @@ namespace KNmEcPReBD
             try
             {
                 object[] VARpDataIN = (object[])pDataIN;
-                int valor = com.GenerarRMT(VARpDataIN);
-                return valor;
+                return com.GenerarRMT(VARpDataIN);
             }
             catch (FaultException Faultexcep)
             {
